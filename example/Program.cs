@@ -1,43 +1,59 @@
 // The host app's part: install the stand-in phone, register the services, use them through the locator.
+using Android.Nfc;
 using App.Services.DeviceServices;
+using Maui = Microsoft.Maui.Devices;
 using Microsoft.Maui.Devices.Sensors;
 using Microsoft.Maui.Networking;
 using Stubs.Phone;
 using UniversalApp.DeviceServices;
 
-Phone.Install();
-Phone.Gps.Fix = new Location(48.2082, 16.3738, DateTimeOffset.UtcNow) { Altitude = 171, Accuracy = 8 };
-Phone.Gps.LastKnown = new Location(47.0707, 15.4395, DateTimeOffset.UtcNow.AddHours(-1));
-(Phone.Battery.ChargeLevel, Phone.Battery.State, Phone.Battery.PowerSource) =
-    (0.64, Microsoft.Maui.Devices.BatteryState.Discharging, Microsoft.Maui.Devices.BatteryPowerSource.Battery);
-Phone.Network.NetworkAccess = NetworkAccess.Internet;
-Phone.Network.ConnectionProfiles = [ConnectionProfile.WiFi];
+var phone = Phone.Install();
+phone.Gps.Fix = new Location(48.2082, 16.3738, DateTimeOffset.UtcNow) { Altitude = 171, Accuracy = 8 };
+phone.Gps.LastKnown = new Location(47.0707, 15.4395, DateTimeOffset.UtcNow.AddHours(-1));
+(phone.Battery.ChargeLevel, phone.Battery.State, phone.Battery.PowerSource) = (0.64, Maui.BatteryState.Discharging, Maui.BatteryPowerSource.Battery);
+(phone.Network.NetworkAccess, phone.Network.ConnectionProfiles) = (NetworkAccess.Internet, [ConnectionProfile.WiFi]);
 
 DeviceServicesRegistration.Register();
-
-Console.WriteLine($"Current position: {await DeviceServiceLocator.Location.GetCurrentLocationAsync()}");
-Console.WriteLine($"Last known position: {await DeviceServiceLocator.Location.GetLastKnownLocationAsync()}");
+Console.WriteLine($"Current: {await DeviceServiceLocator.Location.GetCurrentLocationAsync()}");
+Console.WriteLine($"Last known: {await DeviceServiceLocator.Location.GetLastKnownLocationAsync()}");
 
 var sensors = DeviceServiceLocator.Sensors;
-sensors.StartAccelerometer(r => Console.WriteLine($"Accelerometer: {r}"));
-sensors.StartGyroscope(r => Console.WriteLine($"Gyroscope: {r}"));
-sensors.StartCompass(r => Console.WriteLine($"Compass: {r}"));
+sensors.StartAccelerometer(Console.WriteLine);
+sensors.StartGyroscope(Console.WriteLine);
+sensors.StartCompass(Console.WriteLine);
 for (var i = 1; i <= 2; i++)
 {
-    Phone.Accelerometer.Push(0.1 * i, -0.2, 9.8);
-    Phone.Gyroscope.Push(0, 0.5 * i, 0);
-    Phone.Compass.Push(90 + i);
+    phone.Accelerometer.Push(0.1 * i, -0.2, 9.8);
+    phone.Gyroscope.Push(0, 0.5 * i, 0);
+    phone.Compass.Push(90 + i);
 }
 sensors.StopAccelerometer();
 sensors.StopGyroscope();
 sensors.StopCompass();
-
-Console.WriteLine($"Battery: {sensors.GetBatteryInfo()}");
-Console.WriteLine($"Network: {sensors.GetConnectivity()}");
+Console.WriteLine($"{sensors.GetBatteryInfo()}\n{sensors.GetConnectivity()}");
 
 var haptics = DeviceServiceLocator.Haptics;
 haptics.PerformClick();
 haptics.PerformLongPress();
 haptics.Vibrate(TimeSpan.FromMilliseconds(300));
 haptics.Cancel();
-Console.WriteLine($"Haptics told: {string.Join(", ", Phone.Haptics.Told)}");
+Console.WriteLine($"Haptics told: {string.Join(", ", phone.Haptics.Told)}");
+
+// NFC, on the Android build: the app's activity hands each tag intent on while a write is pending.
+var nfc = (PluginNfcService)DeviceServiceLocator.Nfc;
+nfc.TagDiscovered += (_, tag) => Console.WriteLine($"TagDiscovered: {tag.SerialNumber}");
+var scan = nfc.ScanAsync();
+NfcPhone.Touch(new Tag { Id = [4, 0x7F], Message = new([new(5, [], [], "hello"u8.ToArray()), new(5, [], [], "world"u8.ToArray())]) });
+Console.WriteLine($"Scanned: {await scan}");
+
+var card = new Tag { Id = [4, 0x33] };
+Console.WriteLine($"Write: {await Touched(card, nfc.WriteTextAsync("Hello, tag"))}, tag holds {Convert.ToHexString(card.Message!.ToByteArray())}");
+Console.WriteLine($"Clear: {await Touched(card, nfc.ClearTagAsync())}, tag holds {Convert.ToHexString(card.Message!.ToByteArray())}");
+Console.WriteLine($"Read-only tag: {await Touched(new Tag { Writable = false }, nfc.WriteTextAsync("x"))}");
+
+Task<bool> Touched(Tag tag, Task<bool> write)
+{
+    var intent = NfcPhone.Touch(tag);
+    if (nfc.HasPendingWrite) nfc.TryWriteFromIntent(intent);
+    return write;
+}

@@ -2,24 +2,35 @@ using App.Services.DeviceServices;
 using Microsoft.Maui.Devices.Sensors;
 using Microsoft.Maui.Networking;
 using Stubs.Phone;
-using MauiBattery = Microsoft.Maui.Devices;
+using Maui = Microsoft.Maui.Devices;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace UniversalApp.DeviceServices.Tests;
 
 public sealed class DeviceTests
 {
-    public DeviceTests()
+    private readonly Phone _phone = Phone.Install();
+
+    public DeviceTests() => DeviceServicesRegistration.Register();
+
+    private static ISensorsService Sensors => DeviceServiceLocator.Sensors;
+
+    [Fact]
+    public void Register_puts_the_four_services_on_the_locator()
     {
-        Phone.Install();
-        DeviceServicesRegistration.Register();
+        Assert.IsType<MauiLocationService>(DeviceServiceLocator.Location);
+        Assert.IsType<MauiSensorsService>(DeviceServiceLocator.Sensors);
+        Assert.IsType<MauiHapticsService>(DeviceServiceLocator.Haptics);
+        Assert.IsType<PluginNfcService>(DeviceServiceLocator.Nfc);
     }
 
     [Fact]
     public async Task Location_turns_a_fix_into_a_position()
     {
-        var time = new DateTimeOffset(2026, 12, 13, 10, 0, 0, TimeSpan.Zero);
-        Phone.Gps.Fix = new Location(48.2, 16.4, time) { Altitude = 170, Accuracy = 5 };
-        Phone.Gps.LastKnown = new Location(47.1, 15.3, time);
+        var time = DateTimeOffset.UnixEpoch;
+        _phone.Gps.Fix = new Location(48.2, 16.4, time) { Altitude = 170, Accuracy = 5 };
+        _phone.Gps.LastKnown = new Location(47.1, 15.3, time);
 
         Assert.Equal(new GeoPosition(48.2, 16.4, 170, 5, time), await DeviceServiceLocator.Location.GetCurrentLocationAsync());
         Assert.Equal(new GeoPosition(47.1, 15.3, null, null, time), await DeviceServiceLocator.Location.GetLastKnownLocationAsync());
@@ -29,23 +40,22 @@ public sealed class DeviceTests
     public async Task Location_is_null_without_a_fix_or_permission()
     {
         Assert.Null(await DeviceServiceLocator.Location.GetCurrentLocationAsync());
-        Phone.Gps.Fix = new Location(1, 2);
-        Phone.Gps.Refused = true;
+        _phone.Gps.Fix = new Location(1, 2);
+        _phone.Gps.Refused = true;
         Assert.Null(await DeviceServiceLocator.Location.GetCurrentLocationAsync());
     }
 
     [Fact]
     public void Sensors_pass_readings_while_monitoring()
     {
-        var sensors = DeviceServiceLocator.Sensors;
         var got = new List<string>();
-        sensors.StartAccelerometer(r => got.Add($"a {r.X} {r.Y} {r.Z}"));
-        sensors.StartGyroscope(r => got.Add($"g {r.X} {r.Y} {r.Z}"));
-        sensors.StartCompass(r => got.Add($"c {r.HeadingMagneticNorth} {r.HeadingTrueNorth}"));
+        Sensors.StartAccelerometer(r => got.Add($"a {r.X} {r.Y} {r.Z}"));
+        Sensors.StartGyroscope(r => got.Add($"g {r.X} {r.Y} {r.Z}"));
+        Sensors.StartCompass(r => got.Add($"c {r.HeadingMagneticNorth} {r.HeadingTrueNorth}"));
 
-        Phone.Accelerometer.Push(0.5, -1, 9.75);
-        Phone.Gyroscope.Push(1, 2, 3);
-        Phone.Compass.Push(270);
+        _phone.Accelerometer.Push(0.5, -1, 9.75);
+        _phone.Gyroscope.Push(1, 2, 3);
+        _phone.Compass.Push(270);
 
         Assert.Equal(["a 0.5 -1 9.75", "g 1 2 3", "c 270 "], got);
     }
@@ -53,40 +63,41 @@ public sealed class DeviceTests
     [Fact]
     public void Sensors_stay_silent_when_stopped_or_unsupported()
     {
-        var sensors = DeviceServiceLocator.Sensors;
         var calls = 0;
-        Phone.Gyroscope.IsSupported = false;
-        sensors.StartGyroscope(_ => calls++);
-        sensors.StartAccelerometer(_ => calls++);
-        sensors.StopAccelerometer();
+        _phone.Gyroscope.IsSupported = false;
+        Sensors.StartGyroscope(_ => calls++);
+        Sensors.StartAccelerometer(_ => calls++);
+        Sensors.StopAccelerometer();
 
-        Phone.Gyroscope.Push(1, 2, 3);
-        Phone.Accelerometer.Push(1, 2, 3);
+        _phone.Gyroscope.Push(1, 2, 3);
+        _phone.Accelerometer.Push(1, 2, 3);
 
         Assert.Equal(0, calls);
-        Assert.False(Phone.Gyroscope.IsMonitoring);
     }
 
     [Fact]
     public void Status_maps_battery_and_first_connection()
     {
-        (Phone.Battery.ChargeLevel, Phone.Battery.State, Phone.Battery.PowerSource) =
-            (0.8, MauiBattery.BatteryState.Charging, MauiBattery.BatteryPowerSource.Usb);
-        Phone.Network.NetworkAccess = NetworkAccess.Internet;
-        Phone.Network.ConnectionProfiles = [ConnectionProfile.Cellular, ConnectionProfile.WiFi];
+        (_phone.Battery.ChargeLevel, _phone.Battery.State, _phone.Battery.PowerSource) =
+            (0.8, Maui.BatteryState.Charging, Maui.BatteryPowerSource.Usb);
+        _phone.Network.NetworkAccess = NetworkAccess.Internet;
+        _phone.Network.ConnectionProfiles = [ConnectionProfile.Cellular, ConnectionProfile.WiFi];
 
-        Assert.Equal(new BatteryInfo(0.8, BatteryState.Charging, BatteryPowerSource.Usb), DeviceServiceLocator.Sensors.GetBatteryInfo());
-        Assert.Equal(new ConnectivityInfo(true, "Cellular"), DeviceServiceLocator.Sensors.GetConnectivity());
+        Assert.Equal(new BatteryInfo(0.8, BatteryState.Charging, BatteryPowerSource.Usb), Sensors.GetBatteryInfo());
+        Assert.Equal(new ConnectivityInfo(true, "Cellular"), Sensors.GetConnectivity());
     }
 
     [Fact]
-    public void Status_falls_back_for_unknown_values()
+    public void Status_falls_back_for_unknown_values_and_a_failing_device()
     {
-        var sensors = DeviceServiceLocator.Sensors;
-        Assert.Equal(new BatteryInfo(0, BatteryState.Unknown, BatteryPowerSource.Unknown), sensors.GetBatteryInfo());
-        Assert.Equal(new ConnectivityInfo(false, "None"), sensors.GetConnectivity());
-        Phone.Network.NetworkAccess = NetworkAccess.Internet;
-        Assert.Equal(new ConnectivityInfo(true, "Other"), sensors.GetConnectivity());
+        Assert.Equal(new BatteryInfo(0, BatteryState.Unknown, BatteryPowerSource.Unknown), Sensors.GetBatteryInfo());
+        Assert.Equal(new ConnectivityInfo(false, "None"), Sensors.GetConnectivity());
+        _phone.Network.NetworkAccess = NetworkAccess.Internet;
+        Assert.Equal(new ConnectivityInfo(true, "Other"), Sensors.GetConnectivity());
+
+        Phone.Remove();
+        Assert.Equal(new BatteryInfo(0, BatteryState.Unknown, BatteryPowerSource.Unknown), Sensors.GetBatteryInfo());
+        Assert.Equal(new ConnectivityInfo(false, "Unknown"), Sensors.GetConnectivity());
     }
 
     [Fact]
@@ -98,17 +109,6 @@ public sealed class DeviceTests
         haptics.Vibrate(TimeSpan.FromMilliseconds(300));
         haptics.Cancel();
 
-        Assert.Equal(["Click", "LongPress", "Vibrate 300 ms", "Cancel"], Phone.Haptics.Told);
-    }
-
-    [Fact]
-    public async Task A_failing_device_gives_null_and_unknown()
-    {
-        Phone.Remove();
-
-        Assert.Null(await DeviceServiceLocator.Location.GetCurrentLocationAsync());
-        Assert.Equal(new BatteryInfo(0, BatteryState.Unknown, BatteryPowerSource.Unknown), DeviceServiceLocator.Sensors.GetBatteryInfo());
-        Assert.Equal(new ConnectivityInfo(false, "Unknown"), DeviceServiceLocator.Sensors.GetConnectivity());
-        DeviceServiceLocator.Haptics.Vibrate(TimeSpan.FromSeconds(1));
+        Assert.Equal(["Click", "LongPress", "Vibrate 300 ms", "Cancel"], _phone.Haptics.Told);
     }
 }

@@ -1,54 +1,53 @@
 // Stand-in for the phone's hardware behind Microsoft.Maui.Essentials (a device is not rebuilt here):
 // GPS, battery, network, motion sensors, vibrator and haptic engine, with state set from outside.
 using System.Reflection;
-using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Devices;
 using Microsoft.Maui.Devices.Sensors;
 using Microsoft.Maui.Networking;
 
 namespace Stubs.Phone;
 
-/// <summary>The stand-in phone; Install plugs a fresh one in as the package's defaults.</summary>
-public static class Phone
+/// <summary>The stand-in phone; Install plugs a new one in as the package's defaults.</summary>
+public sealed class Phone
 {
-    public static Gps Gps { get; private set; } = new();
-    public static PhoneBattery Battery { get; private set; } = new();
-    public static Network Network { get; private set; } = new();
-    public static AccelerometerSensor Accelerometer { get; private set; } = new();
-    public static GyroscopeSensor Gyroscope { get; private set; } = new();
-    public static CompassSensor Compass { get; private set; } = new();
-    public static Haptics Haptics { get; private set; } = new();
+    public readonly Gps Gps = new();
+    public readonly PhoneBattery Battery = new();
+    public readonly Network Network = new();
+    public readonly AccelerometerSensor Accelerometer = new();
+    public readonly GyroscopeSensor Gyroscope = new();
+    public readonly CompassSensor Compass = new();
+    public readonly Haptics Haptics = new();
 
-    public static void Install()
+    public static Phone Install()
     {
-        (Gps, Battery, Network, Accelerometer, Gyroscope, Compass, Haptics) = (new(), new(), new(), new(), new(), new(), new());
-        Plug(Gps, Battery, Network, Accelerometer, Gyroscope, Compass, Haptics, Haptics);
+        var phone = new Phone();
+        Plug(phone);
+        return phone;
     }
 
     /// <summary>Takes the phone away: the package's platform-less defaults throw on every call.</summary>
-    public static void Remove() => Plug(null, null, null, null, null, null, null, null);
+    public static void Remove() => Plug(null);
 
-    static void Plug(params object?[] parts)
+    // Each part goes to the static class named after its interface (IBattery: Battery).
+    static void Plug(Phone? phone)
     {
-        Type[] owners = [typeof(Geolocation), typeof(Microsoft.Maui.Devices.Battery), typeof(Connectivity),
-            typeof(Microsoft.Maui.Devices.Sensors.Accelerometer), typeof(Microsoft.Maui.Devices.Sensors.Gyroscope),
-            typeof(Microsoft.Maui.Devices.Sensors.Compass), typeof(Vibration), typeof(HapticFeedback)];
-        for (var i = 0; i < owners.Length; i++)
-            owners[i].GetMethod(owners[i] == typeof(Connectivity) ? "SetCurrent" : "SetDefault", BindingFlags.Static | BindingFlags.NonPublic)!
-                .Invoke(null, [parts[i]]);
+        foreach (var part in typeof(Phone).GetFields())
+            foreach (var contract in part.FieldType.GetInterfaces())
+                contract.Assembly.GetType($"{contract.Namespace}.{contract.Name[1..]}")!
+                    .GetMethod(contract.Name == "IConnectivity" ? "SetCurrent" : "SetDefault", BindingFlags.Static | BindingFlags.NonPublic)!
+                    .Invoke(null, [phone is null ? null : part.GetValue(phone)]);
     }
 }
 
 /// <summary>The GPS: the current fix or none, a refused permission, the last known fix.</summary>
 public sealed class Gps : IGeolocation
 {
-    public Location? Fix { get; set; }
-    public Location? LastKnown { get; set; }
-    public bool Refused { get; set; }
+    public Location? Fix, LastKnown;
+    public bool Refused;
 
     public Task<Location?> GetLocationAsync(GeolocationRequest request, CancellationToken cancelToken)
     {
-        if (Refused) throw new UnauthorizedAccessException("Location permission refused.");
+        if (Refused) throw new UnauthorizedAccessException();
         cancelToken.ThrowIfCancellationRequested();
         return Task.FromResult(Fix);
     }
@@ -62,7 +61,6 @@ public sealed class Gps : IGeolocation
     public void StopListeningForeground() => throw new NotSupportedException();
 }
 
-/// <summary>The battery.</summary>
 public sealed class PhoneBattery : IBattery
 {
     public double ChargeLevel { get; set; }
@@ -73,7 +71,6 @@ public sealed class PhoneBattery : IBattery
     public event EventHandler<EnergySaverStatusChangedEventArgs>? EnergySaverStatusChanged;
 }
 
-/// <summary>The radio: network access and connection profiles.</summary>
 public sealed class Network : IConnectivity
 {
     public NetworkAccess NetworkAccess { get; set; }
@@ -88,13 +85,10 @@ public abstract class Sensor<TArgs>
     public bool IsMonitoring { get; private set; }
     public event EventHandler<TArgs>? ReadingChanged;
 
-    public void Start(SensorSpeed sensorSpeed) => IsMonitoring = IsSupported ? true : throw new FeatureNotSupportedException();
+    public void Start(SensorSpeed sensorSpeed) => IsMonitoring = IsSupported ? true : throw new NotSupportedException();
     public void Stop() => IsMonitoring = false;
 
-    protected void Push(TArgs reading)
-    {
-        if (IsMonitoring) ReadingChanged?.Invoke(this, reading);
-    }
+    protected void Push(TArgs reading) { if (IsMonitoring) ReadingChanged?.Invoke(this, reading); }
 }
 
 public sealed class AccelerometerSensor : Sensor<AccelerometerChangedEventArgs>, IAccelerometer
