@@ -38,12 +38,12 @@ public sealed class NfcTests
         Assert.True(_nfc.HasPendingWrite);
         Assert.True(_nfc.TryWriteFromIntent(NfcPhone.Touch(tag)));
         Assert.True(await write);
-        Assert.Equal([0xD1, 1, 5, (byte)'T', 2, (byte)'e', (byte)'n', (byte)'H', (byte)'i'], tag.Message!.ToByteArray());
+        Assert.Equal("D101055402656E4869", Convert.ToHexString(tag.Message!.ToByteArray()));
 
         var clear = _nfc.ClearTagAsync();
         _nfc.TryWriteFromIntent(NfcPhone.Touch(tag));
         Assert.True(await clear);
-        Assert.Equal([0xD1, 1, 3, (byte)'T', 2, (byte)'e', (byte)'n'], tag.Message!.ToByteArray());
+        Assert.Equal("D101035402656E", Convert.ToHexString(tag.Message!.ToByteArray()));
     }
 
     [Fact]

@@ -18,12 +18,7 @@ public sealed class Phone
     public readonly CompassSensor Compass = new();
     public readonly Haptics Haptics = new();
 
-    public static Phone Install()
-    {
-        var phone = new Phone();
-        Plug(phone);
-        return phone;
-    }
+    public static Phone Install() { var phone = new Phone(); Plug(phone); return phone; }
 
     /// <summary>Takes the phone away: the package's platform-less defaults throw on every call.</summary>
     public static void Remove() => Plug(null);
@@ -39,7 +34,6 @@ public sealed class Phone
     }
 }
 
-/// <summary>The GPS: the current fix or none, a refused permission, the last known fix.</summary>
 public sealed class Gps : IGeolocation
 {
     public Location? Fix, LastKnown;
