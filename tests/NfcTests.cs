@@ -25,6 +25,7 @@ public sealed class NfcTests
 
         NfcPhone.Touch(new Tag { Id = [0x04, 0xA1], Writable = false, Message = new([new(5, [], [], "hello"u8.ToArray()), new(5, [], [], "world"u8.ToArray())]) });
 
+        Assert.True(scan.IsCompleted);
         var read = await scan;
         Assert.Equal(new NfcTag("04A1", "hello | world", false), read);
         Assert.Same(read, discovered);
