@@ -21,12 +21,9 @@ var sensors = DeviceServiceLocator.Sensors;
 sensors.StartAccelerometer(Console.WriteLine);
 sensors.StartGyroscope(Console.WriteLine);
 sensors.StartCompass(Console.WriteLine);
-for (var i = 1; i <= 2; i++)
-{
-    phone.Accelerometer.Push(0.1 * i, -0.2, 9.8);
-    phone.Gyroscope.Push(0, 0.5 * i, 0);
-    phone.Compass.Push(90 + i);
-}
+phone.Accelerometer.Push(0.1, -0.2, 9.8);
+phone.Gyroscope.Push(0, 0.5, 0);
+phone.Compass.Push(91);
 sensors.StopAccelerometer();
 sensors.StopGyroscope();
 sensors.StopCompass();
@@ -42,14 +39,12 @@ Console.WriteLine($"Haptics told: {string.Join(", ", phone.Haptics.Told)}");
 // NFC, on the Android build: the app's activity hands each tag intent on while a write is pending.
 var nfc = (PluginNfcService)DeviceServiceLocator.Nfc;
 nfc.TagDiscovered += (_, tag) => Console.WriteLine($"TagDiscovered: {tag.SerialNumber}");
-var scan = nfc.ScanAsync();
-NfcPhone.Touch(new Tag { Id = [4, 0x7F], Message = new([new(5, [], [], "hello"u8.ToArray()), new(5, [], [], "world"u8.ToArray())]) });
-Console.WriteLine($"Scanned: {await scan}");
-
 var card = new Tag { Id = [4, 0x33] };
 Console.WriteLine($"Write: {await Touched(card, nfc.WriteTextAsync("Hello, tag"))}, tag holds {Convert.ToHexString(card.Message!.ToByteArray())}");
+var scan = nfc.ScanAsync();
+NfcPhone.Touch(card);
+Console.WriteLine($"Scanned: {await scan}");
 Console.WriteLine($"Clear: {await Touched(card, nfc.ClearTagAsync())}, tag holds {Convert.ToHexString(card.Message!.ToByteArray())}");
-Console.WriteLine($"Read-only tag: {await Touched(new Tag { Writable = false }, nfc.WriteTextAsync("x"))}");
 
 Task<bool> Touched(Tag tag, Task<bool> write)
 {

@@ -5,13 +5,11 @@ using Android.Nfc;
 
 namespace Android.Runtime
 {
-    /// <summary>Keeps members from the linker; there is none here.</summary>
     public sealed class PreserveAttribute : Attribute { public bool AllMembers { get; set; } }
 }
 
 namespace _Microsoft.Android.Resource.Designer
 {
-    /// <summary>Base of the resource designer's class; the library has no resources.</summary>
     public class Resource { }
 }
 
