@@ -253,7 +253,7 @@ public sealed class PluginNfcService : INfcService, IDisposable
         if (tagInfo?.Records == null) return;
         var content = string.Join(
             " | ",
-            tagInfo.Records.Where(r => r.Payload != null).Select(r => System.Text.Encoding.UTF8.GetString(r.Payload!)));
+            tagInfo.Records.Where(r => r.Payload != null).Select(r => r.Message));
         var tag = new NfcTag(tagInfo.SerialNumber ?? "unknown", string.IsNullOrEmpty(content) ? null : content, tagInfo.IsWritable);
         TagDiscovered?.Invoke(this, tag);
         _scanTcs?.TrySetResult(tag);

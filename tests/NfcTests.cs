@@ -23,7 +23,7 @@ public sealed class NfcTests
         _nfc.TagDiscovered += (_, tag) => discovered = tag;
         var scan = _nfc.ScanAsync();
 
-        NfcPhone.Touch(new Tag { Id = [0x04, 0xA1], Writable = false, Message = new([new(5, [], [], "hello"u8.ToArray()), new(5, [], [], "world"u8.ToArray())]) });
+        NfcPhone.Touch(new Tag { Id = [0x04, 0xA1], Writable = false, Message = new([new(1, "T"u8.ToArray(), [], "\u0002enhello"u8.ToArray()), new(5, [], [], "world"u8.ToArray())]) });
 
         Assert.True(scan.IsCompleted);
         var read = await scan;

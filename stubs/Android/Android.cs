@@ -43,6 +43,8 @@ namespace Android.Nfc
         public const short TnfWellKnown = 1;
         public static IList<byte>? RtdText { get; } = "T"u8.ToArray();
 
+        public short Tnf => tnf;
+        public byte[] GetTypeInfo() => type ?? [];
         public byte[] GetPayload() => payload ?? [];
 
         internal void Encode(List<byte> bytes, bool first, bool last)

@@ -14,8 +14,8 @@ public interface ITagInfo
 
 public sealed record TagInfo(string? SerialNumber, bool IsWritable, NFCNdefRecord[]? Records) : ITagInfo;
 
-/// <summary>One NDEF record; Payload is the record's payload as stored.</summary>
-public sealed record NFCNdefRecord(byte[]? Payload);
+/// <summary>One NDEF record: its payload as stored, and its text.</summary>
+public sealed record NFCNdefRecord(byte[]? Payload, string? Message);
 
 public static class CrossNFC
 {
@@ -36,7 +36,14 @@ public sealed class NfcReader
     internal void Discover(Tag tag)
     {
         if (!_listening) return;
-        var records = tag.Message?.GetRecords().Select(r => new NFCNdefRecord(r.GetPayload())).ToArray();
+        var records = tag.Message?.GetRecords().Select(r => new NFCNdefRecord(r.GetPayload(), Message(r))).ToArray();
         OnMessageReceived?.Invoke(new TagInfo(Convert.ToHexString(tag.Id), Ndef.Get(tag)?.IsWritable ?? false, records));
+    }
+
+    // A text record: status byte (the language code's length), language code, text.
+    private static string Message(NdefRecord r)
+    {
+        var p = r.GetPayload();
+        return System.Text.Encoding.UTF8.GetString(p[(r.Tnf == NdefRecord.TnfWellKnown && r.GetTypeInfo() is [(byte)'T'] ? 1 + (p[0] & 0x3F) : 0)..]);
     }
 }
