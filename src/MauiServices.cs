@@ -59,6 +59,7 @@ public sealed class MauiSensorsService : ISensorsService
     {
         if (!IsAccelerometerSupported) return;
         _accelCallback = onReading;
+        Accelerometer.ReadingChanged -= OnAccelerometerReading;
         Accelerometer.ReadingChanged += OnAccelerometerReading;
         if (!Accelerometer.IsMonitoring) Accelerometer.Start(SensorSpeed.UI);
     }
@@ -83,6 +84,7 @@ public sealed class MauiSensorsService : ISensorsService
     {
         if (!IsGyroscopeSupported) return;
         _gyroCallback = onReading;
+        Gyroscope.ReadingChanged -= OnGyroscopeReading;
         Gyroscope.ReadingChanged += OnGyroscopeReading;
         if (!Gyroscope.IsMonitoring) Gyroscope.Start(SensorSpeed.UI);
     }
@@ -107,6 +109,7 @@ public sealed class MauiSensorsService : ISensorsService
     {
         if (!IsCompassSupported) return;
         _compassCallback = onReading;
+        Compass.ReadingChanged -= OnCompassReading;
         Compass.ReadingChanged += OnCompassReading;
         if (!Compass.IsMonitoring) Compass.Start(SensorSpeed.UI);
     }
@@ -237,8 +240,9 @@ public sealed class PluginNfcService : INfcService, IDisposable
     {
 #if ANDROID
         if (!IsEnabled) return Task.FromResult<NfcTag?>(null);
-        _scanTcs = new TaskCompletionSource<NfcTag?>();
-        ct.Register(() => _scanTcs?.TrySetResult(null));
+        _scanTcs?.TrySetResult(null);
+        var tcs = _scanTcs = new TaskCompletionSource<NfcTag?>();
+        ct.Register(() => tcs.TrySetResult(null));
         try { CrossNFC.Current.StartListening(); }
         catch (Exception) { _scanTcs.TrySetResult(null); }
         return _scanTcs.Task;
@@ -266,12 +270,12 @@ public sealed class PluginNfcService : INfcService, IDisposable
         if (!IsEnabled)
             return Task.FromResult(false);
 
-        _writeTcs = new TaskCompletionSource<bool>();
+        _writeTcs?.TrySetResult(false);
+        var tcs = _writeTcs = new TaskCompletionSource<bool>();
         _pendingWriteText = text;
         ct.Register(() =>
         {
-            _pendingWriteText = null;
-            _writeTcs?.TrySetResult(false);
+            if (tcs.TrySetResult(false)) _pendingWriteText = null;
         });
         try { CrossNFC.Current.StartListening(); }
         catch (Exception) { _pendingWriteText = null; _writeTcs.TrySetResult(false); }
