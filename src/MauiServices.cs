@@ -135,24 +135,24 @@ public sealed class MauiSensorsService : ISensorsService
         {
             var state = Battery.Default.State switch
             {
-                global::Microsoft.Maui.Devices.BatteryState.Charging => global::App.Services.DeviceServices.BatteryState.Charging,
-                global::Microsoft.Maui.Devices.BatteryState.Full => global::App.Services.DeviceServices.BatteryState.Full,
-                global::Microsoft.Maui.Devices.BatteryState.Discharging => global::App.Services.DeviceServices.BatteryState.Discharging,
-                global::Microsoft.Maui.Devices.BatteryState.NotPresent => global::App.Services.DeviceServices.BatteryState.NotPresent,
-                global::Microsoft.Maui.Devices.BatteryState.NotCharging => global::App.Services.DeviceServices.BatteryState.NotCharging,
-                _ => global::App.Services.DeviceServices.BatteryState.Unknown,
+                Microsoft.Maui.Devices.BatteryState.Charging => App.Services.DeviceServices.BatteryState.Charging,
+                Microsoft.Maui.Devices.BatteryState.Full => App.Services.DeviceServices.BatteryState.Full,
+                Microsoft.Maui.Devices.BatteryState.Discharging => App.Services.DeviceServices.BatteryState.Discharging,
+                Microsoft.Maui.Devices.BatteryState.NotPresent => App.Services.DeviceServices.BatteryState.NotPresent,
+                Microsoft.Maui.Devices.BatteryState.NotCharging => App.Services.DeviceServices.BatteryState.NotCharging,
+                _ => App.Services.DeviceServices.BatteryState.Unknown,
             };
             var power = Battery.Default.PowerSource switch
             {
-                global::Microsoft.Maui.Devices.BatteryPowerSource.Battery => App.Services.DeviceServices.BatteryPowerSource.Battery,
-                global::Microsoft.Maui.Devices.BatteryPowerSource.AC => App.Services.DeviceServices.BatteryPowerSource.AC,
-                global::Microsoft.Maui.Devices.BatteryPowerSource.Usb => App.Services.DeviceServices.BatteryPowerSource.Usb,
-                global::Microsoft.Maui.Devices.BatteryPowerSource.Wireless => App.Services.DeviceServices.BatteryPowerSource.Wireless,
+                Microsoft.Maui.Devices.BatteryPowerSource.Battery => App.Services.DeviceServices.BatteryPowerSource.Battery,
+                Microsoft.Maui.Devices.BatteryPowerSource.AC => App.Services.DeviceServices.BatteryPowerSource.AC,
+                Microsoft.Maui.Devices.BatteryPowerSource.Usb => App.Services.DeviceServices.BatteryPowerSource.Usb,
+                Microsoft.Maui.Devices.BatteryPowerSource.Wireless => App.Services.DeviceServices.BatteryPowerSource.Wireless,
                 _ => App.Services.DeviceServices.BatteryPowerSource.Unknown,
             };
             return new BatteryInfo(Battery.Default.ChargeLevel, state, power);
         }
-        catch { return new BatteryInfo(0, global::App.Services.DeviceServices.BatteryState.Unknown, global::App.Services.DeviceServices.BatteryPowerSource.Unknown); }
+        catch { return new BatteryInfo(0, App.Services.DeviceServices.BatteryState.Unknown, App.Services.DeviceServices.BatteryPowerSource.Unknown); }
     }
 
     public ConnectivityInfo GetConnectivity()
