@@ -279,7 +279,7 @@ public sealed class PluginNfcService : INfcService, IDisposable
         });
         try { CrossNFC.Current.StartListening(); }
         catch (Exception) { _pendingWriteText = null; _writeTcs.TrySetResult(false); }
-        return _writeTcs!.Task;
+        return _writeTcs.Task;
 #else
         return Task.FromResult(false);
 #endif
@@ -292,7 +292,7 @@ public sealed class PluginNfcService : INfcService, IDisposable
 
         var textToWrite = _pendingWriteText;
         _pendingWriteText = null;
-        try { Plugin.NFC.CrossNFC.Current.StopListening(); } catch { }
+        try { CrossNFC.Current.StopListening(); } catch { }
 
         try
         {
@@ -324,7 +324,7 @@ public sealed class PluginNfcService : INfcService, IDisposable
                 { _writeTcs.TrySetResult(false); _writeTcs = null; return true; }
 
                 ndef.WriteNdefMessage(message);
-                _writeTcs!.TrySetResult(true);
+                _writeTcs.TrySetResult(true);
                 _writeTcs = null;
             }
             finally { ndef.Close(); }
